@@ -58,7 +58,7 @@ namespace CdTurnout
         public TurnoutManager(string _pathcd, ITracciato _trac)
         {
             pathcd = _pathcd;
-            turnoutFolder = pathcd + @"Rail\Turnouts\";
+            turnoutFolder = pathcd + Path.Combine("Rail", "Turnouts") + Path.DirectorySeparatorChar;
             trac = _trac;
 
             // recupero nome tracciato
@@ -230,11 +230,11 @@ namespace CdTurnout
                     string dwgPath = "";
                     if (blkName.ToUpper().EndsWith("_BACK"))
                     {
-                        dwgPath = pathcd + matCode + "\\" + blkName.ToUpper().Replace("_BACK", "") + ".dwg";
+                        dwgPath = pathcd + matCode + Path.DirectorySeparatorChar + blkName.ToUpper().Replace("_BACK", "") + ".dwg";
                     }
                     else
                     {
-                        dwgPath = pathcd + matCode + "\\" + blkName + ".dwg";
+                        dwgPath = pathcd + matCode + Path.DirectorySeparatorChar + blkName + ".dwg";
                     }
                     TurnoutElement tout = null;
                     // When the drawing file no longer exists, the turnout is rebuilt from the
@@ -818,7 +818,7 @@ namespace CdTurnout
             string category = "";
             // Returns the last folder of the relative path, e.g. "Rail\Turnouts\RFI" gives "RFI".
             // It returns an empty string when there is no separator after the first character.
-            int relDirPos = this.DwgCDRelativeFolder.LastIndexOf("\\");
+            int relDirPos = this.DwgCDRelativeFolder.LastIndexOf(Path.DirectorySeparatorChar);
             if (relDirPos > 0)
             {
                 category = this.DwgCDRelativeFolder.Substring(relDirPos + 1);
@@ -853,8 +853,8 @@ namespace CdTurnout
             // The relative folder runs from "Rail\" up to the last separator. For example
             // "...\Rail\Turnouts\RFI\S60U_170_012_SX.dwg" gives "Rail\Turnouts\RFI". It stays null
             // when "Rail\" is missing or comes first in the path.
-            int idxCd = dwgpath.LastIndexOf(@"Rail\");
-            int idxDwgPath = dwgpath.LastIndexOf('\\');
+            int idxCd = dwgpath.LastIndexOf("Rail" + Path.DirectorySeparatorChar);
+            int idxDwgPath = dwgpath.LastIndexOf(Path.DirectorySeparatorChar);
             if (idxCd > 0 && idxDwgPath > idxCd)
             {
                 DwgCDRelativeFolder = dwgpath.Substring(idxCd, idxDwgPath - idxCd);
@@ -863,7 +863,7 @@ namespace CdTurnout
             // The reverse-direction drawing sits in a "Back" subfolder beside the forward one,
             // e.g. "...\RFI\Back\S60U_170_012_SX_Back.dwg". It is only a candidate path, and
             // callers check File.Exists before using it.
-            DwgPathBack = dwgpath.Substring(0, idxDwgPath) + @"\Back\" + DwgName + "_Back.dwg";
+            DwgPathBack = Path.Combine(dwgpath.Substring(0, idxDwgPath), "Back", DwgName + "_Back.dwg");
             DwgNameBack = DwgName + "_Back";
 
             // determino se è semplice

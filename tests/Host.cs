@@ -1,0 +1,41 @@
+using System.IO;
+using HostStandIn;
+using Quatania.CDEngineeringMix.Tracciato;
+using Quatania.GenericDatoMgd;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace CdTurnout.Tests
+{
+    /// <summary>A fresh drawing with one straight rail alignment, and model folders made on demand.</summary>
+    static class Host
+    {
+        public static Alignment Rail()
+        {
+            Drawing.Reset();
+            return Drawing.AddAlignment("A1", true, 80, 100, new Point3DMgd(0, 0), new Point3DMgd(100, 0), new Point3DMgd(100, 100));
+        }
+
+        public static ITracciato Load(Alignment a)
+        {
+            ITracciato tr = (ITracciato)ITracciatoFactoryMgd.getFactory(0).getTracciato(0);
+            tr.caricaDaId(Drawing.IdOf(a));
+            return tr;
+        }
+
+        /// <summary>A new install folder (with separator) holding the given model files, each one tag a line.</summary>
+        public static string Install(params string[] models)
+        {
+            string root = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName()) + Path.DirectorySeparatorChar;
+            foreach (string m in models)
+            {
+                string file = Path.Combine(root, "Rail", "Turnouts", m);
+                Directory.CreateDirectory(Path.GetDirectoryName(file));
+                File.WriteAllText(file, "TURNOUT\n");
+            }
+            Directory.CreateDirectory(root);
+            return root;
+        }
+    }
+}
