@@ -201,7 +201,7 @@ namespace HostStandIn
         {
             Console.Write(prompt + " ");
             string line = Console.In.ReadLine();
-            Console.WriteLine();
+            Console.WriteLine(line);
             return string.IsNullOrWhiteSpace(line) ? null : line.Trim();
         }
     }
