@@ -5,6 +5,7 @@ using System.Globalization;
 using System.Linq;
 using CdTurnout;
 using HostStandIn;
+using Quatania.CADInterfaceMgd;
 using Quatania.GenericDatoMgd;
 
 namespace ExampleHost
@@ -29,6 +30,10 @@ namespace ExampleHost
                 case "LIST": List(); break;
                 case "CDTURNOUT": CdTurnoutCommand.AddTurnout(); break;
                 case "CDTURNOUTEDIT": CdTurnoutCommand.EditTurnout(); break;
+                case "MOVE": Change(w[1], 1, r => { Point3DMgd d = Point(w[2]); r.Move(d.x, d.y); }); break;
+                case "ROTATE": Change(w[1], 2, r => r.Rotate(Number(w[2]) * Math.PI / 180)); break;
+                case "VERTEX": ChangeVertex(w); break;
+                case "SETVAR": Drawing.SysVars[w[1]] = Convert.ToInt32(w[2], w[2].StartsWith("0x") ? 16 : 10); break;
                 default: Console.WriteLine("Unknown command: " + w[0]); break;
             }
         }
@@ -51,6 +56,32 @@ namespace ExampleHost
             Alignment a = Drawing.AddAlignment(w[1], w[2] == "rail", Number(w[3]), 0, w.Skip(4).Take(end - 4).Select(Point).ToArray());
             if (profile > 0) Drawing.SetProfile(a, w.Skip(profile + 1).Select(Point).ToArray());
             Console.WriteLine("Alignment " + a.Name + ": " + a.Handle);
+        }
+
+        /// <summary>move HANDLE dx,dy / rotate HANDLE degrees: the user's change, then the host's notice.</summary>
+        static void Change(string handle, int flag, Action<BlockReference> change)
+        {
+            BlockReference r = Drawing.Find(handle) as BlockReference;
+            if (r == null)
+            {
+                Console.WriteLine("No block reference " + handle);
+                return;
+            }
+            change(r);
+            CdTurnoutCommand.Update(new IEntityIDMgd(r), flag, flag == 1 ? "MOVE" : "ROTATE", "");
+        }
+
+        /// <summary>vertex NAME INDEX x,y: moves an alignment's vertex, then the host's notice.</summary>
+        static void ChangeVertex(string[] w)
+        {
+            Alignment a = Drawing.Entities.OfType<Alignment>().FirstOrDefault(e => e.Name == w[1]);
+            if (a == null)
+            {
+                Console.WriteLine("No alignment " + w[1]);
+                return;
+            }
+            a.Vertices[int.Parse(w[2])] = Point(w[3]);
+            CdTurnoutCommand.Update(Drawing.IdOf(a), 1, "GRIP_STRETCH", a.InternalName);
         }
 
         static void List()

@@ -10,7 +10,6 @@ namespace CdTurnout.Tests
 {
     public class CommandTests
     {
-        static readonly string[] placeDx = { "A1", "102,50", "cb_lato=Destra", "cb_model=S60U/170/0.12", "tb_nome=SC1" };
 
         static BlockReference Turnout() { return Drawing.Entities.OfType<BlockReference>().SingleOrDefault(); }
 
@@ -20,7 +19,7 @@ namespace CdTurnout.Tests
         public void AddTurnoutDrawsTheChosenModelAtThePointOnTheAlignment()
         {
             Alignment a = Host.Rail();
-            string output = Host.Run(CdTurnoutCommand.AddTurnout, placeDx.Concat(new[] { "b_ok" }).ToArray());
+            string output = Host.Run(CdTurnoutCommand.AddTurnout, "A1", "102,50", "cb_lato=Destra", "cb_model=S60U/170/0.12", "tb_nome=SC1", "b_ok");
 
             Assert.Contains("Tracciato: A1 (100.000 - 300.000) | tb_prog: 250.0000 | tb_velp: 80.000 | tb_nome: SCAMBIO | cb_cat: RFI", output);
             Assert.Contains("l_info: R: 170 m; Tan: 0.12; L: 25.082 m; V: 30 km/h | preview: shown", output);
@@ -37,8 +36,7 @@ namespace CdTurnout.Tests
         public void EditTurnoutRedrawsTheChangedTurnout()
         {
             Host.Rail();
-            Host.Run(CdTurnoutCommand.AddTurnout, placeDx.Concat(new[] { "b_ok" }).ToArray());
-            BlockReference old = Turnout();
+            BlockReference old = Host.Place("102,50");
 
             string output = Host.Run(CdTurnoutCommand.EditTurnout, old.Handle, "cb_dir=Indietro", "tb_nome=SC2", "b_ok");
 

@@ -43,6 +43,13 @@ namespace CdTurnout.Tests
             return output.ToString();
         }
 
+        /// <summary>Places a turnout through AddTurnout and the dialog.</summary>
+        public static BlockReference Place(string point)
+        {
+            Run(CdTurnoutCommand.AddTurnout, "A1", point, "cb_lato=Destra", "cb_model=S60U/170/0.12", "tb_nome=SC1", "b_ok");
+            return (BlockReference)Drawing.Entities[Drawing.Entities.Count - 1];
+        }
+
         /// <summary>A new install folder (with separator) holding the given model files, each one tag a line.</summary>
         public static string Install(params string[] models)
         {
