@@ -12,9 +12,8 @@ namespace Quatania.CDFoundationMix
 
     public class ICDObjectMgd
     {
-        public bool Released { get; private set; }
-
-        public virtual void liberaPtr() { Released = true; }
+        /// <summary>Releases the object; the stand-in's objects hold nothing beyond managed memory.</summary>
+        public void liberaPtr() { }
     }
 }
 
