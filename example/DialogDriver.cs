@@ -65,7 +65,7 @@ namespace ExampleHost
             line = line.Trim();
             int eq = line.IndexOf('=');
             string value = line.Substring(eq + 1);
-            Control c = form.Controls.Find(eq < 0 ? line : line.Substring(0, eq), true).FirstOrDefault();
+            Control c = line.Length == 0 ? null : form.Controls.Find(eq < 0 ? line : line.Substring(0, eq), true).FirstOrDefault();
             if (c is Button) ((Button)c).PerformClick();
             else if (c is ComboBox) ((ComboBox)c).SelectedIndex = ((ComboBox)c).Items.IndexOf(value);
             else if (c != null) c.Text = value;
