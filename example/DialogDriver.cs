@@ -49,8 +49,13 @@ namespace ExampleHost
             answering = true;
             form.BeginInvoke((Action)(() =>
             {
-                if (form != shown) Show(shown = form);
-                else Answer(form, Console.In.ReadLine());
+                try
+                {
+                    if (form != shown) Show(shown = form);
+                    else Answer(form, Console.In.ReadLine());
+                }
+                // What the dialog's handlers throw is written out, and the dialog goes on.
+                catch (Exception ex) { Console.WriteLine("[error] " + ex.GetType().Name + ": " + ex.Message); }
                 answering = false;
             }));
         }

@@ -277,9 +277,8 @@ namespace CdTurnout
             {
                 IEntityIDMgd id = d.GetEntityID();
 
-                // A fresh object is loaded for each candidate. Any civil alignment that is loaded
-                // but does not match is released with liberaPtr, while the match is kept and
-                // handed to the caller.
+                // A fresh object is loaded for each candidate. Every candidate that does not match
+                // is released with liberaPtr, while the match is kept and handed to the caller.
                 ITracciato tr0 = (ITracciato)ITracciatoFactoryMgd.getFactory(0).getTracciato(0);
                 if (tr0.caricaDaId(id) > 0)
                 {
@@ -292,9 +291,9 @@ namespace CdTurnout
                             tr = tr0;
                             break;
                         }
-                        ((ICDObjectMgd)tr0).liberaPtr();
                     }
                 }
+                ((ICDObjectMgd)tr0).liberaPtr();
             }
         }
 
@@ -337,11 +336,11 @@ namespace CdTurnout
         {
             try
             {
-                // The stream and reader stay open until the method returns, and
+                // The stream and reader are closed when the method returns, and
                 // FileShare.ReadWrite lets the file be read while another process holds it open
                 // for writing.
-                FileStream fs = new FileStream(filename, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
-                BinaryReader br = new BinaryReader(fs);
+                using FileStream fs = new FileStream(filename, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
+                using BinaryReader br = new BinaryReader(fs);
                 // Reads a 32-bit value stored at byte 13; the entry table begins 20 bytes past
                 // that value. If the value was 100, the table would start at byte 120.
                 fs.Seek(13, SeekOrigin.Begin);
@@ -363,8 +362,7 @@ namespace CdTurnout
                     if (type == 6)
                     {
                         fs.Seek(offset, SeekOrigin.Begin);
-                        MemoryStream ms = new MemoryStream();
-                        fs.CopyTo(ms, size);
+                        MemoryStream ms = new MemoryStream(br.ReadBytes(size));
                         ms.Position = 0;
                         return new Bitmap(Image.FromStream(ms));
                     }

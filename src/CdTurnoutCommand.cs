@@ -189,6 +189,7 @@ namespace CdTurnout
 
                     /** update data and save XDATA **/
                     toMgr.UpdateTurnoutElement(id, false);
+                    tr.liberaPtr();
                 }
             }
             else
@@ -217,6 +218,7 @@ namespace CdTurnout
                             toMgr.UpdateTurnoutElement(p.GetEntityID(), true);
                         }
                     }
+                    tr.liberaPtr();
                 }
             }
         }

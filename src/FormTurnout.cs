@@ -28,6 +28,7 @@ namespace CdTurnout
         private bool edit;
         /// <summary>
         /// Direction index read from the model file when editing starts; stays 0 for a new turnout.
+        /// A pick with the "..." button sets it to the direction the azimuth was picked with.
         /// </summary>
         private int preEditDirection;
 
@@ -116,9 +117,8 @@ namespace CdTurnout
             {
                 this.tb_nome.Text = diz.TrMsg("SCAMBIO");
             }
-            // Categories are the keys of the model dictionary; AggiornaModel indexes that
-            // dictionary with the category text, so an empty category text would not be a valid
-            // key.
+            // Categories are the keys of the model dictionary; AggiornaModel looks the category
+            // text up in that dictionary, so an empty category text finds no model.
             this.cb_cat.Items.AddRange(toMgr.TurnoutDwg.Keys.ToArray());
             this.cb_tipo.Items.Add(diz.TrMsg("Semplice"));
             this.cb_tipo.Items.Add(diz.TrMsg("Intersezione"));
@@ -194,6 +194,8 @@ namespace CdTurnout
                 }
                 te.Nome = this.tb_nome.Text;
                 te.DwgFile.TurnoutDir = this.cb_dir.SelectedIndex;
+                // A direction changed since the azimuth was set turns the turnout by half a turn.
+                if (te.DwgFile.TurnoutDir != this.preEditDirection) te.Azimuth += Math.PI;
             }
         }
 
@@ -267,7 +269,7 @@ namespace CdTurnout
         {
             // aggiorna il modello se sono disponibili front e back e l'info
             string cat = cb_cat.Text;
-            TurnoutDwgFile tdf = this.toMgr.TurnoutDwg[cat].FirstOrDefault(
+            TurnoutDwgFile tdf = !this.toMgr.TurnoutDwg.TryGetValue(cat, out List<TurnoutDwgFile> catDwg) ? null : catDwg.FirstOrDefault(
                 t => t.TurnoutType == this.cb_tipo.SelectedIndex &&
                 t.TurnoutModel == this.cb_model.Text &&
                 t.TurnoutSide == this.cb_lato.SelectedIndex);
@@ -332,10 +334,11 @@ namespace CdTurnout
                 {
                     // Backward turnouts are turned by half a turn (pi radians), so a pick at
                     // azimuth 0.5 gives about 3.6416. This uses the direction at pick time;
-                    // changing direction later does not rotate again.
+                    // changing direction later turns it again on OK.
                     te.Azimuth += Math.PI;
                     
                 }
+                this.preEditDirection = this.cb_dir.SelectedIndex;
 
                 te.Point = point;
                 this.tb_prog.Text = te.Progressiva.ToString("N3", ci);

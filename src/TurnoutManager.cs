@@ -341,11 +341,12 @@ namespace CdTurnout
             {
                 string defPath = "";
                 ITableRecordIDMgd blkRecId = null;
-                // With a file path the block comes from the file. Otherwise an existing block
-                // definition with the same name is reused.
+                // With a file path the block comes from the file, the "_Back" one for a nonzero
+                // direction when it exists. Otherwise an existing block definition with the same
+                // name is reused.
                 if (tout.DwgFile.DwgPath.Length > 0)
                 {
-                    defPath = tout.DwgFile.DwgPath;
+                    defPath = tout.DwgFile.TurnoutDir != 0 && File.Exists(tout.DwgFile.DwgPathBack) ? tout.DwgFile.DwgPathBack : tout.DwgFile.DwgPath;
                 }
                 else
                 {
@@ -678,7 +679,8 @@ namespace CdTurnout
 
             if (blkId != null)
             {
-                // The direction is read before the block is modified.
+                // The direction is read before the block is modified. A backward turnout is turned
+                // by half a turn from the alignment's direction, as when it is placed.
                 int dir = (int)GetDatoFromId(TURNOUT_XDCODE.DIR, blkId);
 
                 // recupero coordinate e angolo di inserimento
@@ -704,6 +706,7 @@ namespace CdTurnout
                     prog = (double)GetDatoFromId(TURNOUT_XDCODE.PROGRESSIVA, blkId);
                     CadHelper.GetAlignmentPositionDataAProg(prog, trac, out az0PointProgetto, ref azimuth);
                 }
+                if (dir != 0) azimuth += Math.PI;
 
                 // When no alignment position is found, the block is left unchanged.
                 if (az0PointProgetto != null)
@@ -921,7 +924,7 @@ namespace CdTurnout
                 // first digit. For example "012" becomes "0.12" and "0074" becomes "0.074". A part
                 // that does not parse leaves the tangent at 0.
                 datiTurnout[2] = datiTurnout[2].Insert(1, ".");
-                if (double.TryParse(datiTurnout[2], out val))
+                if (double.TryParse(datiTurnout[2], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out val))
                 {
                     TurnoutTangent = val;
                 }

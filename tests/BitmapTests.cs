@@ -49,9 +49,11 @@ namespace CdTurnout.Tests
         [Fact]
         public void BmpEntryBecomesABitmap()
         {
-            Bitmap b = CadHelper.GetBitmap(Preview(2, Dib24()));
+            string file = Preview(2, Dib24());
+            Bitmap b = CadHelper.GetBitmap(file);
             Assert.Equal(new Size(2, 2), b.Size);
             Assert.Equal(Color.Red.ToArgb(), b.GetPixel(0, 1).ToArgb());
+            File.Open(file, FileMode.Open, FileAccess.ReadWrite, FileShare.None).Close();
         }
 
         [Fact]

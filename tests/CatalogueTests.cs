@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using Xunit;
@@ -50,6 +51,11 @@ namespace CdTurnout.Tests
             Assert.Equal("Deviatoio_DX", odd.TurnoutModel);
             Assert.Equal(0, odd.TurnoutRadius);
             Assert.Null(odd.DwgCDRelativeFolder);
+
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("it-IT");
+            try { Assert.Equal(0.12, new TurnoutDwgFile(Path.Combine(folder, "S60U_170_012_SX.dwg")).TurnoutTangent); }
+            finally { CultureInfo.CurrentCulture = culture; }
         }
 
         [Fact]

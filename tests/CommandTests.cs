@@ -44,6 +44,7 @@ namespace CdTurnout.Tests
             BlockReference r = Turnout();
             Assert.NotSame(old, r);
             Assert.Equal("S60U_170_012_DX_Back", r.Block);
+            Assert.Equal(Math.PI * 3 / 2, r.Rotation, 9);
             Assert.Equal("SC2", r.Attributes.Single().Text);
             Assert.Equal(1, XData(r)[3]);
         }
@@ -97,16 +98,20 @@ namespace CdTurnout.Tests
             Assert.Contains("cb_tipo: Intersezione | cb_lato: Sinistra | cb_dir: Avanti | cb_model:  |", states[6]);
             Assert.Contains("cb_model: I60U/0/0.12 | l_info: R: -; T: 0.12; L: 29.784 m; V: - | preview: shown", states[8]);
             Assert.Null(Turnout());
+
+            Drawing.CDPath = Host.Install("TRAM/S49_100_010_SX.dwg");
+            Assert.DoesNotContain("[error]", Host.Run(CdTurnoutCommand.AddTurnout, "A1", "50,0", "cb_dir=Indietro", "b_cancel"));
         }
 
         [Fact]
         public void PickButtonTakesANewPoint()
         {
             Host.Rail();
-            string output = Host.Run(CdTurnoutCommand.AddTurnout, "A1", "50,0", "b_prog", "60,-3", "cb_model=S60U/400/0.074/CM", "b_ok");
+            string output = Host.Run(CdTurnoutCommand.AddTurnout, "A1", "50,0", "cb_dir=Indietro", "b_prog", "60,-3", "cb_model=S60U/400/0.074/CM", "b_ok");
 
             Assert.Contains("tb_prog: 160.000 | tb_velp: 80.000", output);
             Assert.Equal("60,0,0", Turnout().Position.ToString());
+            Assert.Equal(Math.PI, Turnout().Rotation, 9);
             Assert.Equal(160.0, XData(Turnout())[4]);
         }
 

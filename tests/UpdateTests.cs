@@ -29,6 +29,12 @@ namespace CdTurnout.Tests
             CdTurnoutCommand.Update(new IEntityIDMgd(r), 2, "ROTATE", "");
             Assert.Equal(0, r.Rotation, 9);
             Assert.Equal("47,1,0", r.Attributes[0].Position.ToString());
+
+            Host.Run(CdTurnoutCommand.EditTurnout, r.Handle, "cb_dir=Indietro", "b_ok");
+            r = (BlockReference)Drawing.Entities.Last();
+            r.Move(1, 1);
+            CdTurnoutCommand.Update(new IEntityIDMgd(r), 1, "MOVE", "");
+            Assert.Equal(Math.PI, r.Rotation, 9);
         }
 
         [Fact]
@@ -55,12 +61,13 @@ namespace CdTurnout.Tests
         {
             Alignment a = Host.Rail();
             Drawing.SetProfile(a, new Point3DMgd(100, 10), new Point3DMgd(200, 12), new Point3DMgd(300, 8));
-            Drawing.CDPath = Host.Install("RFI/S60U_170_012_DX.dwg", "RFI/S60U_250_012_DX.dwg");
+            Drawing.CDPath = Host.Install("RFI/S60U_170_012_DX.dwg", "RFI/S60U_250_012_DX.dwg", "RFI/Back/S60U_250_012_DX_Back.dwg");
             BlockReference placed = Host.Place("30,0");
 
             TurnoutManager toMgr = new TurnoutManager(Drawing.CDPath, Host.Load(a));
             toMgr.LoadTurnoutResources();
             TurnoutElement added = new TurnoutElement(toMgr.TurnoutDwg["RFI"].Single(f => f.TurnoutRadius == 250), 250) { Nome = "SC2" };
+            added.DwgFile.TurnoutDir = 1;
             toMgr.AddTurnoutElement(added);
             Assert.Equal("100,50,10", added.Point.ToString());
             Assert.Equal(Math.PI / 2, added.Azimuth, 9);
@@ -82,7 +89,7 @@ namespace CdTurnout.Tests
             toMgr.DrawTurnouts();
             BlockReference[] drawn = Drawing.Entities.OfType<BlockReference>().ToArray();
             Assert.DoesNotContain(placed, drawn);
-            Assert.Equal(new[] { "S60U_170_012_DX", "S60U_250_012_DX" }, drawn.Select(b => b.Block).OrderBy(b => b));
+            Assert.Equal(new[] { "S60U_170_012_DX", "S60U_250_012_DX_Back" }, drawn.Select(b => b.Block).OrderBy(b => b));
             Assert.All(drawn, b => Assert.Equal(a.InternalName, b.XData["CD-C_TURNOUT"][1].Value));
         }
     }
