@@ -211,9 +211,9 @@ namespace CdTurnout
                 id.GetXData(TURNOUT_APP, struTmp);
                 if (struTmp.GetCount() > 0)
                 {
-                    // Item 1 is the nomeInternoTrac written by SetTurnoutXDATA. Only entities with
+                    // NITRAC is the nomeInternoTrac written by SetTurnoutXDATA. Only entities with
                     // matching XDATA are added, keyed 0, 1, 2 and so on.
-                    if (struTmp[1].GetStringa() == nomeInternoTrac)
+                    if (struTmp[(int)TurnoutManager.TURNOUT_XDCODE.NITRAC].GetStringa() == nomeInternoTrac)
                     {
                         ids.Add(index++, id);
                     }

@@ -8,16 +8,13 @@ namespace CdTurnout
 {
     public class CdTurnoutCommand
     {
-        /// <summary>
-        /// ADD has the value 0, which is why AddTurnout passes 0.
-        /// </summary>
         enum COMMAND { ADD, EDIT };
         ITracciato tr = null;
         IDizionarioMgd diz = IDizionarioFactoryMgd.getFactory().getDizionario("cdturnout.dll") as IDizionarioMgd;
 
         public static void AddTurnout()
         {
-            new CdTurnoutCommand(0);
+            new CdTurnoutCommand((int)COMMAND.ADD);
         }
 
         public static void EditTurnout()
@@ -31,7 +28,7 @@ namespace CdTurnout
         /// </summary>
         public CdTurnoutCommand(int command)
         {
-            if (command == 0) CdTurnout();
+            if (command == (int)COMMAND.ADD) CdTurnout();
             else if (command == (int)COMMAND.EDIT) CdTurnoutEdit();
         }
 
@@ -126,8 +123,8 @@ namespace CdTurnout
             
             /** get alignment **/
             ITracciato tr = null;
-            // Item 1 of the turnout data holds the internal name of the linked alignment.
-            CadHelper.GetTracciatoDaNomeInterno(xd[1].GetStringa(), out tr);
+            // The turnout data holds the internal name of the linked alignment.
+            CadHelper.GetTracciatoDaNomeInterno(xd[(int)TurnoutManager.TURNOUT_XDCODE.NITRAC].GetStringa(), out tr);
             if(tr == null)
             {
                 CADFactory.GetGeneralUtils().Prompt(
@@ -180,7 +177,7 @@ namespace CdTurnout
                     CADDatoArrayMgd xd = new CADDatoArrayMgd();
                     CadHelper.GetTurnoutXDATA(id, xd);
                     if (xd.GetCount() == 0) return;
-                    CadHelper.GetTracciatoDaNomeInterno(xd[1].GetStringa(), out tr);
+                    CadHelper.GetTracciatoDaNomeInterno(xd[(int)TurnoutManager.TURNOUT_XDCODE.NITRAC].GetStringa(), out tr);
                     if (tr == null) return;
                     
                     /** dwg file turnout management **/
