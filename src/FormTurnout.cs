@@ -136,7 +136,8 @@ namespace CdTurnout
             if(this.cb_cat.Items.Contains("RFI") && !edit)
             {
                 this.cb_cat.Text = "RFI";
-                List<string> a = toMgr.GetTurnoutDwgModels("RFI", 0, 0);
+                List<string> a = toMgr.GetTurnoutDwgModels("RFI",
+                    (int)TurnoutManager.TURNOUT_TYPE.SEMPLICE, (int)TurnoutManager.TURNOUT_SIDE.SX);
                 if (a != null) this.cb_model.Items.AddRange(a.ToArray());
                 this.cb_tipo.SelectedIndex = 0;
             }
@@ -223,9 +224,9 @@ namespace CdTurnout
             string model = this.cb_model.Text;
 
             // check intersezione and side not allowed (sinistra / destra)
-            if ( tipo == 1 &&
-                ( lato == 0 ||
-                lato == 1 ) )
+            if ( tipo == (int)TurnoutManager.TURNOUT_TYPE.INTERSEZIONE &&
+                ( lato == (int)TurnoutManager.TURNOUT_SIDE.SX ||
+                lato == (int)TurnoutManager.TURNOUT_SIDE.DX ) )
             {
                 this.cb_model.Items.Clear();
                 this.pbox.Image = null;
@@ -276,7 +277,7 @@ namespace CdTurnout
 
             if(tdf != null)
             {
-                if (this.cb_dir.SelectedIndex == 0)
+                if (this.cb_dir.SelectedIndex == (int)TurnoutManager.TURNOUT_DIR.AVANTI)
                 {
                     this.pbox.Image = tdf.DwgThumb;
                 } 
@@ -330,7 +331,7 @@ namespace CdTurnout
             {
                 te.Progressiva = prog;
                 te.Azimuth = az;
-                if (this.cb_dir.SelectedIndex == 1) // backward
+                if (this.cb_dir.SelectedIndex == (int)TurnoutManager.TURNOUT_DIR.INDIETRO)
                 {
                     // Backward turnouts are turned by half a turn (pi radians), so a pick at
                     // azimuth 0.5 gives about 3.6416. This uses the direction at pick time;

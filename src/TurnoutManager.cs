@@ -346,7 +346,7 @@ namespace CdTurnout
                 // name is reused.
                 if (tout.DwgFile.DwgPath.Length > 0)
                 {
-                    defPath = tout.DwgFile.TurnoutDir != 0 && File.Exists(tout.DwgFile.DwgPathBack) ? tout.DwgFile.DwgPathBack : tout.DwgFile.DwgPath;
+                    defPath = tout.DwgFile.TurnoutDir != (int)TURNOUT_DIR.AVANTI && File.Exists(tout.DwgFile.DwgPathBack) ? tout.DwgFile.DwgPathBack : tout.DwgFile.DwgPath;
                 }
                 else
                 {
@@ -373,7 +373,7 @@ namespace CdTurnout
             ITableRecordIDMgd blkRecId = null;
             if (SingleTurnout.DwgFile.DwgPath.Length > 0)
             {
-                if (SingleTurnout.DwgFile.TurnoutDir == 0)
+                if (SingleTurnout.DwgFile.TurnoutDir == (int)TURNOUT_DIR.AVANTI)
                 {
                     defPath = SingleTurnout.DwgFile.DwgPath;
                 }
@@ -388,7 +388,7 @@ namespace CdTurnout
             }
             else
             {
-                if (SingleTurnout.DwgFile.TurnoutDir == 0)
+                if (SingleTurnout.DwgFile.TurnoutDir == (int)TURNOUT_DIR.AVANTI)
                 {
                     CadHelper.GetBlockTableRecordId(out blkRecId, SingleTurnout.DwgFile.DwgName);
                 }
@@ -443,9 +443,9 @@ namespace CdTurnout
                 {
                     data.Add("R: 170 m");
                     data.Add("Tan: 0.12");
-                    // Side 2 is SM. It has its own length, shown as an empty line and stored as 0
+                    // SM has its own length, shown as an empty line and stored as 0
                     // where the table has no value. This keeps four entries per known model.
-                    if (to.TurnoutSide != 2)
+                    if (to.TurnoutSide != (int)TURNOUT_SIDE.SM)
                     {
                         data.Add("L: 25.082 m");
                         to.TurnoutLength = 25.0822;
@@ -461,7 +461,7 @@ namespace CdTurnout
                 {
                     data.Add("R: 250 m");
                     data.Add("T: 0.12");
-                    if (to.TurnoutSide != 2)
+                    if (to.TurnoutSide != (int)TURNOUT_SIDE.SM)
                     {
                         data.Add("L: 29.837 m");
                         to.TurnoutLength = 29.8374;
@@ -477,7 +477,7 @@ namespace CdTurnout
                 {
                     data.Add("R: 250 m");
                     data.Add("T: 0.092");
-                    if (to.TurnoutSide != 2)
+                    if (to.TurnoutSide != (int)TURNOUT_SIDE.SM)
                     {
                         data.Add("L: 30.853 m");
                         to.TurnoutLength = 30.8537;
@@ -493,7 +493,7 @@ namespace CdTurnout
                 {
                     data.Add("R: 400 m");
                     data.Add("T: 0.094");
-                    if (to.TurnoutSide != 2)
+                    if (to.TurnoutSide != (int)TURNOUT_SIDE.SM)
                     {
                         data.Add("L: 38.019 m");
                         to.TurnoutLength = 38.0196;
@@ -509,7 +509,7 @@ namespace CdTurnout
                 {
                     data.Add("R: 400 m");
                     data.Add("T: 0.074");
-                    if (to.TurnoutSide != 2)
+                    if (to.TurnoutSide != (int)TURNOUT_SIDE.SM)
                     {
                         data.Add("L: 39.082 m");
                         to.TurnoutLength = 39.0826;
@@ -525,7 +525,7 @@ namespace CdTurnout
                 {
                     data.Add("R: 400 m");
                     data.Add("T: 0.074");
-                    if (to.TurnoutSide != 2)
+                    if (to.TurnoutSide != (int)TURNOUT_SIDE.SM)
                     {
                         data.Add("L: 42.100 m");
                         to.TurnoutLength = 42.1;
@@ -541,7 +541,7 @@ namespace CdTurnout
                 {
                     data.Add("R: 1200 m");
                     data.Add("T: 0.040");
-                    if (to.TurnoutSide != 2)
+                    if (to.TurnoutSide != (int)TURNOUT_SIDE.SM)
                     {
                         data.Add("L: 73.668 m");
                         to.TurnoutLength = 73.668;
@@ -557,7 +557,7 @@ namespace CdTurnout
                 {
                     data.Add("R: 1200 m");
                     data.Add("T: 0.055");
-                    if (to.TurnoutSide != 2)
+                    if (to.TurnoutSide != (int)TURNOUT_SIDE.SM)
                     {
                         data.Add("L: 69.000 m");
                         to.TurnoutLength = 69;
@@ -573,7 +573,7 @@ namespace CdTurnout
                 {
                     data.Add("R: 3000 m");
                     data.Add("T: 0.022");
-                    if (to.TurnoutSide != 2)
+                    if (to.TurnoutSide != (int)TURNOUT_SIDE.SM)
                     {
                         data.Add("L: 132.000 m");
                         to.TurnoutLength = 132.000;
@@ -589,7 +589,7 @@ namespace CdTurnout
                 {
                     data.Add("R: 3000 m");
                     data.Add("T: 0.026");
-                    if (to.TurnoutSide != 2)
+                    if (to.TurnoutSide != (int)TURNOUT_SIDE.SM)
                     {
                         data.Add("L: 132.000 m");
                         to.TurnoutLength = 132.000;
@@ -605,7 +605,7 @@ namespace CdTurnout
                 {
                     data.Add("R: 3000 m");
                     data.Add("T: 0.034");
-                    if (to.TurnoutSide != 2)
+                    if (to.TurnoutSide != (int)TURNOUT_SIDE.SM)
                     {
                         data.Add("L: 109.000 m");
                         to.TurnoutLength = 109;
@@ -706,7 +706,7 @@ namespace CdTurnout
                     prog = (double)GetDatoFromId(TURNOUT_XDCODE.PROGRESSIVA, blkId);
                     CadHelper.GetAlignmentPositionDataAProg(prog, trac, out az0PointProgetto, ref azimuth);
                 }
-                if (dir != 0) azimuth += Math.PI;
+                if (dir != (int)TURNOUT_DIR.AVANTI) azimuth += Math.PI;
 
                 // When no alignment position is found, the block is left unchanged.
                 if (az0PointProgetto != null)
