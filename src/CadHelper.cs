@@ -33,7 +33,7 @@ namespace CdTurnout
             //Seleziona il tracciato
             int flags = 1;
             ITracciatoFactoryMgd fact = ITracciatoFactoryMgd.getFactory(0);
-            trac = fact.selezionaTracciato(msgSelTrac, (int)flags, (int)1);
+            trac = fact.selezionaTracciato(msgSelTrac, flags, 1);
 
             if (trac == null)
                 return 0;
@@ -111,7 +111,6 @@ namespace CdTurnout
             ITableUtilsMgd tutil = CADFactory.GetTableUtils();
 
             ILayerIDMgd pLayerId = null;
-            CADDatoArrayMgd KeysValuesStruct = new CADDatoArrayMgd();
 
             // Layer must exist before the block reference names it.
             tutil.AddLayer(out pLayerId, "CD-TURNOUT", null );
@@ -241,9 +240,8 @@ namespace CdTurnout
         }
         public static int DeleteSingleTurnoutBlockReference(IEntityIDMgd blkId)
         {
-            int retVal = 0;
             CADFactory.GetGeneralUtils().LockCurDoc(true);
-            retVal = CADFactory.GetEntityUtils().EraseEntity(blkId);
+            int retVal = CADFactory.GetEntityUtils().EraseEntity(blkId);
             CADFactory.GetGeneralUtils().LockCurDoc(false);
 
             return retVal;
@@ -293,7 +291,7 @@ namespace CdTurnout
                         }
                     }
                 }
-                ((ICDObjectMgd)tr0).liberaPtr();
+                tr0.liberaPtr();
             }
         }
 
@@ -315,9 +313,7 @@ namespace CdTurnout
 
         public static void _SetActiveMainWindow()
         {
-            IntPtr p = IntPtr.Zero;
-            p = System.Diagnostics.Process.GetCurrentProcess().MainWindowHandle;
-            SetActiveWindow(p);
+            SetActiveWindow(System.Diagnostics.Process.GetCurrentProcess().MainWindowHandle);
         }
 
         public static void _EnableMainWindow(bool enable)

@@ -186,8 +186,7 @@ namespace CdTurnout
             // recupero il profilo e il piano altimetrico
             if (loadProfileData && polProf != null)
             {
-                IProfiloFactoryMgd profFactory;
-                profFactory = IProfiloFactoryMgd.getFactory((int)EngineeringMixClass.PROFILOCOLLECTIONMGD);
+                IProfiloFactoryMgd profFactory = IProfiloFactoryMgd.getFactory((int)EngineeringMixClass.PROFILOCOLLECTIONMGD);
                 prof = (IProfilo)profFactory.getProfilo((int)EngineeringMixClass.PROFILOMGD);
                 IEntityIDMgd profIdEnt = null;
                 polProf.GetEntityId(ref profIdEnt);
@@ -195,7 +194,6 @@ namespace CdTurnout
                 prof.setCartiglio(trac.getCartiglioProfilo());
             }
 
-            result = 0;
             AlignmentTurnouts.Clear();
             // The IDs are kept so that DrawTurnouts can delete exactly these references before
             // redrawing.
@@ -257,13 +255,11 @@ namespace CdTurnout
                     double prog = 0;
                     double az = 0;
 
-                    Point3DMgd insPoint = new Point3DMgd();
-
                     CADDatoArrayMgd polMntAz = new CADDatoArrayMgd();
                     polMntAz.Add(CADDefine.TR_INSERTIONPOINT);
                     polMntAz.Add(CADDefine.TR_INSERTIONANGLE);
                     selBlkId.GetDato(polMntAz);
-                    insPoint = polMntAz[0].GetPunto();
+                    Point3DMgd insPoint = polMntAz[0].GetPunto();
                     az = polMntAz[1].GetDouble();
 
                     // The chainage is recomputed from the insertion point rather than taken from
