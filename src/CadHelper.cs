@@ -146,7 +146,7 @@ namespace CdTurnout
         }
 
         public static int SetTurnoutXDATA(IBlockRefIDMgd id, string nomeInternoTrac, string cdBlkRelPath, int direzione,
-                                                         double prog, double lentgh)
+                                                         double prog, double length)
         {
             if (!id.IsValid()) return 0;
 
@@ -161,7 +161,7 @@ namespace CdTurnout
             dbArr.Add((int)COSTANTE_CAD.CAD_XD_STRING, cdBlkRelPath);
             dbArr.Add((int)COSTANTE_CAD.CAD_XD_SHORT, direzione);
             dbArr.Add((int)COSTANTE_CAD.CAD_XD_REAL, prog);
-            dbArr.Add((int)COSTANTE_CAD.CAD_XD_REAL, lentgh);
+            dbArr.Add((int)COSTANTE_CAD.CAD_XD_REAL, length);
 
             int retVal = id.SetXData(dbArr);
             CADFactory.GetGeneralUtils().LockCurDoc(false);
@@ -186,33 +186,33 @@ namespace CdTurnout
             return s[0].GetStringa();
         }
 
-        public static int GetBlockTableRecordId(out ITableRecordIDMgd trId, string blockdName)
+        public static int GetBlockTableRecordId(out ITableRecordIDMgd trId, string blockName)
         {
-            return CADFactory.GetTableUtils().FindTableRecord(out trId, (int)COSTANTE_CAD.CAD_ID_BLOCKTABLE, blockdName);
+            return CADFactory.GetTableUtils().FindTableRecord(out trId, (int)COSTANTE_CAD.CAD_ID_BLOCKTABLE, blockName);
         }
 
         public static int GetTurnoutIDS(string nomeInternoTrac, CADDatoArrayMgd ids)
         {
             int retVal = 0;
 
-            CADDatoArrayMgd sslec = new CADDatoArrayMgd();
-            CADDatoArrayMgd sslec1 = new CADDatoArrayMgd();
+            CADDatoArrayMgd xdFilter = new CADDatoArrayMgd();
+            CADDatoArrayMgd selection = new CADDatoArrayMgd();
 
-            sslec.Add((int)COSTANTE_CAD.CAD_XD_ID, TURNOUT_APP);
+            xdFilter.Add((int)COSTANTE_CAD.CAD_XD_ID, TURNOUT_APP);
             // Selects every entity that carries XDATA under TURNOUT_APP; the name is filtered per
             // entity below.
-            retVal = CADFactory.GetEntityUtils().SSGetEntity(sslec1, "_X", null, null, sslec, 10002);
+            retVal = CADFactory.GetEntityUtils().SSGetEntity(selection, "_X", null, null, xdFilter, 10002);
             int index = 0;
-            foreach (CADDatoArrayMgd.CADDato d in sslec1)
+            foreach (CADDatoArrayMgd.CADDato d in selection)
             {
                 IEntityIDMgd id = d.GetEntityID();
-                CADDatoArrayMgd struTmp = new CADDatoArrayMgd();
-                id.GetXData(TURNOUT_APP, struTmp);
-                if (struTmp.GetCount() > 0)
+                CADDatoArrayMgd xd = new CADDatoArrayMgd();
+                id.GetXData(TURNOUT_APP, xd);
+                if (xd.GetCount() > 0)
                 {
                     // NITRAC is the nomeInternoTrac written by SetTurnoutXDATA. Only entities with
                     // matching XDATA are added, keyed 0, 1, 2 and so on.
-                    if (struTmp[(int)TurnoutManager.TURNOUT_XDCODE.NITRAC].GetStringa() == nomeInternoTrac)
+                    if (xd[(int)TurnoutManager.TURNOUT_XDCODE.NITRAC].GetStringa() == nomeInternoTrac)
                     {
                         ids.Add(index++, id);
                     }
@@ -266,12 +266,12 @@ namespace CdTurnout
             dbFiltri1.Add((int)COSTANTE_CAD.CAD_STR_DXF_TYPE, "CDTRACCIATO");
             dbFiltri1.Add((int)COSTANTE_CAD.CAD_STR_DXF_CONNECTOR, "or>");
 
-            CADDatoArrayMgd sslec1 = new CADDatoArrayMgd();
-            eutil.SSGetEntity(sslec1, "_X",
+            CADDatoArrayMgd selection = new CADDatoArrayMgd();
+            eutil.SSGetEntity(selection, "_X",
                     new CADDatoArrayMgd(), null, dbFiltri1,
                                  (int)COSTANTE_CAD.CAD_STR_DXF_ENAME);
 
-            foreach (CADDatoArrayMgd.CADDato d in sslec1)
+            foreach (CADDatoArrayMgd.CADDato d in selection)
             {
                 IEntityIDMgd id = d.GetEntityID();
 

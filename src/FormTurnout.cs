@@ -170,7 +170,7 @@ namespace CdTurnout
             }
             
             // help button click event
-            b_help.Click += B_help_click;
+            b_help.Click += B_help_Click;
         }
 
         /// <summary>
@@ -350,7 +350,7 @@ namespace CdTurnout
             CadHelper._EnableMainWindow(false);
         }
 
-        private void B_help_click(object sender, EventArgs e)
+        private void B_help_Click(object sender, EventArgs e)
         {
             string filepath = "";
             if(!edit)

@@ -255,12 +255,12 @@ namespace CdTurnout
                     double prog = 0;
                     double az = 0;
 
-                    CADDatoArrayMgd polMntAz = new CADDatoArrayMgd();
-                    polMntAz.Add(CADDefine.TR_INSERTIONPOINT);
-                    polMntAz.Add(CADDefine.TR_INSERTIONANGLE);
-                    selBlkId.GetDato(polMntAz);
-                    Point3DMgd insPoint = polMntAz[0].GetPunto();
-                    az = polMntAz[1].GetDouble();
+                    CADDatoArrayMgd insPointAz = new CADDatoArrayMgd();
+                    insPointAz.Add(CADDefine.TR_INSERTIONPOINT);
+                    insPointAz.Add(CADDefine.TR_INSERTIONANGLE);
+                    selBlkId.GetDato(insPointAz);
+                    Point3DMgd insPoint = insPointAz[0].GetPunto();
+                    az = insPointAz[1].GetDouble();
 
                     // The chainage is recomputed from the insertion point rather than taken from
                     // the xdata.
@@ -928,7 +928,7 @@ namespace CdTurnout
                 {
                     TurnoutTangent = 0;
                 }
-                string aptr = "";
+                string modelSuffix = "";
                 // The parts between the tangent and the final side part are appended to the model.
                 // For example "S60U_400_0074_CM_SX" gives "S60U/400/0.074/CM". The side part is
                 // never included.
@@ -936,12 +936,12 @@ namespace CdTurnout
                 {
                     for (int j = 3; j < datiTurnout.Length - 1; j++)
                     {
-                        aptr += "/" + datiTurnout[j];
+                        modelSuffix += "/" + datiTurnout[j];
                     }
                 }
                 // The model string built here must match the keys tested in GetTurnoutDwgInfos,
                 // e.g. "S60U/170/0.12".
-                TurnoutModel = datiTurnout[0] + "/" + datiTurnout[1] + "/" + datiTurnout[2] + aptr;
+                TurnoutModel = datiTurnout[0] + "/" + datiTurnout[1] + "/" + datiTurnout[2] + modelSuffix;
             }
             else
             {
