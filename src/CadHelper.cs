@@ -359,7 +359,6 @@ namespace CdTurnout
                     {
                         fs.Seek(offset, SeekOrigin.Begin);
                         MemoryStream ms = new MemoryStream(br.ReadBytes(size));
-                        ms.Position = 0;
                         return new Bitmap(Image.FromStream(ms));
                     }
                     else if (type == 2)
